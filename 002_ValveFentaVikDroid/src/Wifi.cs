@@ -123,27 +123,27 @@ namespace ValveFentaVik.Droid
                                 
                                 if (!Manager.Reconnect())
                                 {
-                                    result.ErrorCode = WifiErrorCode.CONNECTION_RECONNECT_FAIL;
+                                    result.ErrorCode = WifiErrorCode.UnableToReconnect;
                                 }
                             }
                             else
                             {
-                                result.ErrorCode = WifiErrorCode.CONNECTION_ENABLE_NETWORK_FAIL;
+                                result.ErrorCode = WifiErrorCode.UnableToEnableNetwork;
                             }
                         }
                         else
                         {
-                            result.ErrorCode = WifiErrorCode.CONNECTION_DISCONNECT_FAIL;
+                            result.ErrorCode = WifiErrorCode.UnableToDisconnect;
                         }
                     }
                     else
                     {
-                        result.ErrorCode = WifiErrorCode.UNKNOW;
+                        result.ErrorCode = WifiErrorCode.UnhandledException;
                     }
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.UNKNOW;
+                    result.ErrorCode = WifiErrorCode.UnhandledException;
                 }
 
             }
@@ -151,7 +151,7 @@ namespace ValveFentaVik.Droid
             {
 
                 result.ErrorMessage = e.Message;
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
             }
 
             return result;
@@ -169,13 +169,13 @@ namespace ValveFentaVik.Droid
 
                     if (!Manager.Disconnect())
                     {
-                        result.ErrorCode = WifiErrorCode.CONNECTION_DISCONNECT_FAIL;
+                        result.ErrorCode = WifiErrorCode.UnableToDisconnect;
                     }
 
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.WIFI_ENABLE_FALSE;
+                    result.ErrorCode = WifiErrorCode.WifiIsDisabled;
                 }
 
             }
@@ -183,7 +183,7 @@ namespace ValveFentaVik.Droid
             {
 
                 result.ErrorMessage = e.Message;
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
             }
 
             return result;
@@ -216,12 +216,12 @@ namespace ValveFentaVik.Droid
 
                     }else
                     {
-                        result.ErrorCode = WifiErrorCode.CONNECTION_INFO_NONE;
+                        result.ErrorCode = WifiErrorCode.NotConnected;
                     }
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.WIFI_ENABLE_FALSE;
+                    result.ErrorCode = WifiErrorCode.WifiIsDisabled;
                 }
 
             }
@@ -229,7 +229,7 @@ namespace ValveFentaVik.Droid
             {
 
                 result.ErrorMessage = e.Message;
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
             }
 
             return result;
@@ -261,13 +261,13 @@ namespace ValveFentaVik.Droid
                     }
                     else
                     {
-                        result.ErrorCode = WifiErrorCode.CONNECTION_INFO_NONE;
+                        result.ErrorCode = WifiErrorCode.NotConnected;
                     }
 
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.WIFI_ENABLE_FALSE;
+                    result.ErrorCode = WifiErrorCode.WifiIsDisabled;
                 }
 
             }
@@ -275,7 +275,7 @@ namespace ValveFentaVik.Droid
             {
 
                 result.ErrorMessage = e.Message;
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
             }
 
             return result;
@@ -299,13 +299,13 @@ namespace ValveFentaVik.Droid
 
                     if (!Manager.RemoveNetwork(netId))
                     {
-                        result.ErrorCode = WifiErrorCode.REMOVE_NWTWORK_FAIL;
+                        result.ErrorCode = WifiErrorCode.UnableToRemoveNetwork;
                     }
 
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.WIFI_ENABLE_FALSE;
+                    result.ErrorCode = WifiErrorCode.WifiIsDisabled;
                 }
 
             }
@@ -313,7 +313,7 @@ namespace ValveFentaVik.Droid
             {
 
                 result.ErrorMessage = e.Message;
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
             }
 
             return result;
@@ -342,25 +342,25 @@ namespace ValveFentaVik.Droid
                         //when it limited it will throw the exception or just return false
                         if (!Manager.StartScan())
                         {
-                            result.ErrorCode = WifiErrorCode.SCAN_FAIL;
+                            result.ErrorCode = WifiErrorCode.UnableToStartScan;
                         }
 
                     }
                     else
                     {
-                        result.ErrorCode = WifiErrorCode.WIFI_ENABLE_FALSE;
+                        result.ErrorCode = WifiErrorCode.WifiIsDisabled;
                     }
 
                 }
                 else
                 {
-                    result.ErrorCode = WifiErrorCode.WIFI_NO_PERMISSSION;
+                    result.ErrorCode = WifiErrorCode.HasNoPermission;
                 }
 
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
 

@@ -45,7 +45,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -69,7 +69,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -93,7 +93,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -117,7 +117,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -141,7 +141,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -172,7 +172,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                response.ErrorCode = WifiErrorCode.UNKNOW;
+                response.ErrorCode = WifiErrorCode.UnhandledException;
                 response.ErrorMessage = e.Message;
             }
 
@@ -198,7 +198,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
@@ -223,7 +223,7 @@ namespace ValveFentaVik.Droid
             }
             catch (Exception e)
             {
-                result.ErrorCode = WifiErrorCode.UNKNOW;
+                result.ErrorCode = WifiErrorCode.UnhandledException;
                 result.ErrorMessage = e.Message;
             }
             return Helpers.ToJson(result);
