@@ -507,7 +507,7 @@ namespace ValveFentaVik.Droid
                             .GroupBy(r => r.Ssid)
                             .Select(r => new WifiNetwork() {
 
-                                Active = r.Key == currentSsid,                   
+                                Active = "\"" + r.Key + "\"" == currentSsid,                   
                                 Capabilities = r.First().Capabilities,
                                 Level = r.Max(l => l.Level),
                                 SSID = r.First().Ssid

@@ -9,6 +9,8 @@ namespace ValveFentaVik.Droid
     {
         private readonly WeakReference<HybridWebViewRenderer> HybridWebViewRenderer;
         private WeakReference<ValveFentaVik.Droid.Wifi> Wifi;
+        // Holds the Wifi alive: the WeakReference alone lets any garbage collection drop it.
+        private ValveFentaVik.Droid.Wifi wifiInstance;
         private HybridWebViewRenderer hybridRenderer;
         private Boolean started = false;
 
@@ -22,7 +24,7 @@ namespace ValveFentaVik.Droid
         {
             if (!started )
             {
-                Wifi = new WeakReference<ValveFentaVik.Droid.Wifi>(new ValveFentaVik.Droid.Wifi(hybridRenderer.Context));
+                Wifi = new WeakReference<ValveFentaVik.Droid.Wifi>(wifiInstance = new ValveFentaVik.Droid.Wifi(hybridRenderer.Context));
                 started = true;
             }
         }

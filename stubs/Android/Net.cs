@@ -188,14 +188,16 @@ namespace Android.Net.Wifi
             return true;
         }
 
-        /// <summary>Selects a configured network; with attemptConnect it must be in range to join.</summary>
+        /// <summary>Selects a configured network whose SSID is in range and, with attemptConnect, tries to join it.</summary>
         public bool EnableNetwork(int netId, bool attemptConnect)
         {
             var config = configured.FirstOrDefault(c => c.NetworkId == netId);
-            if (!Phone.WifiEnabled || config == null)
+            if (!Phone.WifiEnabled || !InRange(config).Any())
                 return false;
             selected = config;
-            return !attemptConnect || Join();
+            if (attemptConnect)
+                Join();
+            return true;
         }
 
         public bool Disconnect()
@@ -208,16 +210,20 @@ namespace Android.Net.Wifi
 
         public bool Reconnect() => Phone.WifiEnabled && (Connected != null || Join());
 
-        /// <summary>Joins the strongest access point of the selected network's SSID.</summary>
+        /// <summary>Joins the strongest access point of the selected SSID; an open configuration can't join a secured one.</summary>
         bool Join()
         {
-            Connected = Phone.AccessPoints.Where(ap => selected != null && "\"" + ap.SSID + "\"" == selected.Ssid).OrderByDescending(ap => ap.Level).FirstOrDefault();
-            if (Connected == null)
+            var accessPoint = InRange(selected).FirstOrDefault();
+            if (accessPoint == null || (selected.AllowedKeyManagement.Get((int)KeyManagementType.None) && new[] { "WEP", "PSK", "EAP" }.Any(accessPoint.Capabilities.Contains)))
                 return false;
+            Connected = accessPoint;
             ConnectedNetwork = new Network(selected.NetworkId);
             Phone.Connectivity.WifiConnected(ConnectedNetwork);
             return true;
         }
+
+        IEnumerable<AccessPoint> InRange(WifiConfiguration config) =>
+            Phone.AccessPoints.Where(ap => config != null && "\"" + ap.SSID + "\"" == config.Ssid).OrderByDescending(ap => ap.Level);
 
         /// <summary>Refused when Wi-Fi is off and after 4 scans in 2 minutes; else the results are broadcast.</summary>
         public bool StartScan()
@@ -239,5 +245,7 @@ namespace Java.Util
         long bits;
 
         public void Set(int bitIndex) => bits |= 1L << bitIndex;
+
+        internal bool Get(int bitIndex) => (bits & (1L << bitIndex)) != 0;
     }
 }
