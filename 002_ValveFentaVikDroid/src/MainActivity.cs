@@ -225,9 +225,8 @@ namespace ValveFentaVik.Droid
         {
             if (!doubleBackPressOnce)
             {
-                // webView must be assigned before Back is pressed, because it is dereferenced
-                // without a null check.
-                if (webView.CanGoBack())
+                // The offline page never makes the WebView, so there Back arms the exit at once.
+                if (webView != null && webView.CanGoBack())
                 {
                     webView.GoBack();
                 }
