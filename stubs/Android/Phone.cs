@@ -125,7 +125,7 @@ namespace AndroidHost
         public void Back()
         {
             if (Dialog == null)
-                Top.OnBackPressed();
+                Top?.OnBackPressed();
             else if (Dialog.Cancelable)
                 Dialogs.Remove(Dialog);
             RunDue();
@@ -171,7 +171,7 @@ namespace AndroidHost
             var previous = Top;
             var activity = (Activity)Activator.CreateInstance(intent.ActivityType);
             activities.Add(activity);
-            if (previous?.GetType().GetCustomAttribute<ActivityAttribute>().NoHistory == true)
+            if (previous?.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
                 previous.Finish();
             activity.Create();
         }
