@@ -140,7 +140,7 @@ namespace Android.Net.Wifi
         WifiConfiguration selected;
 
         internal AccessPoint Connected { get; private set; }
-        internal Network ConnectedNetwork { get; private set; }
+        internal Network ConnectedNetwork => new Network(selected.NetworkId);
         static Phone Phone => Phone.Current;
 
         public bool IsWifiEnabled => Phone.WifiEnabled;
@@ -217,7 +217,6 @@ namespace Android.Net.Wifi
             if (accessPoint == null || (selected.AllowedKeyManagement.Get((int)KeyManagementType.None) && new[] { "WEP", "PSK", "EAP" }.Any(accessPoint.Capabilities.Contains)))
                 return false;
             Connected = accessPoint;
-            ConnectedNetwork = new Network(selected.NetworkId);
             Phone.Connectivity.WifiConnected(ConnectedNetwork);
             return true;
         }

@@ -95,8 +95,10 @@ namespace AndroidHost
         public WebView WebView { get; internal set; }
         public Network BoundNetwork => Connectivity.Bound;
 
-        public IEnumerable<string> Labels => ((IElementController)Page).Descendants()
+        public IEnumerable<string> Labels => Elements
             .Select(e => (e as Label)?.Text ?? (e as Xamarin.Forms.Button)?.Text).Where(t => t != null);
+
+        IEnumerable<Element> Elements => ((IElementController)Page).Descendants();
 
         /// <summary>Starts the assembly's main launcher activity, as tapping the app's icon does.</summary>
         public void Launch(Assembly app)
@@ -117,7 +119,7 @@ namespace AndroidHost
                 handler?.Invoke(dialog, new DialogClickEventArgs(which));
             }
             else
-                ((IButtonController)((IElementController)Page).Descendants().OfType<Xamarin.Forms.Button>().Single(b => b.Text == label)).SendClicked();
+                ((IButtonController)Elements.OfType<Xamarin.Forms.Button>().Single(b => b.Text == label)).SendClicked();
             RunDue();
         }
 
