@@ -56,7 +56,7 @@ namespace ValveFentaVik.Tests
 
             phone.Tap(Retry);
             Assert.IsType<NoWifi>(phone.Page);
-            Assert.NotNull(((MainActivity)phone.Top).webView);
+            Assert.Null(((MainActivity)phone.Top).webView);
 
             phone.Online = true;
             phone.Tap(Retry);

@@ -50,7 +50,9 @@ namespace ValveFentaVik.Droid
                     if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                         webView.Settings.MixedContentMode = MixedContentHandling.CompatibilityMode;
 
+#if DEBUG
                     Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
                     webView.SetWebViewClient(new WebViewClient());
 
                     activity.webView = webView;
@@ -71,7 +73,8 @@ namespace ValveFentaVik.Droid
         public bool CheckInternetAvailability()
         {
             MainActivity activity = Forms.Context as MainActivity;
-            if (!activity.InternetAvailable())
+            bool available = activity.InternetAvailable();
+            if (!available)
             {
                 App root = Application.Current as App;
                 Device.BeginInvokeOnMainThread(() =>
@@ -80,7 +83,7 @@ namespace ValveFentaVik.Droid
                     root.MainPage = new NoWifi();
                 });
             }
-            return true;
+            return available;
         }
 
     }

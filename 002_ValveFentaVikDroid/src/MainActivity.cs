@@ -51,8 +51,9 @@ namespace ValveFentaVik.Droid
         protected override void OnCreate(Bundle bundle)
         {
             // The address is read from the bundled asset before anything else, so Url is already
-            // set when the Forms app is created. The reader is not disposed.
-            Url = new StreamReader(Assets.Open("url.txt")).ReadToEnd();
+            // set when the Forms app is created.
+            using (var reader = new StreamReader(Assets.Open("url.txt")))
+                Url = reader.ReadToEnd();
 
             base.OnCreate(bundle);
 

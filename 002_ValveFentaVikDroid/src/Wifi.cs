@@ -343,6 +343,7 @@ namespace ValveFentaVik.Droid
                         if (!Manager.StartScan())
                         {
                             result.ErrorCode = WifiErrorCode.UnableToStartScan;
+                            Context.UnregisterReceiver(receiver);
                         }
 
                     }
