@@ -76,11 +76,10 @@ namespace ValveFentaVik.Droid
             bool available = activity.InternetAvailable();
             if (!available)
             {
-                App root = Application.Current as App;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                   
-                    root.MainPage = new NoWifi();
+                    Application.Current.MainPage = new NoWifi();
                 });
             }
             return available;

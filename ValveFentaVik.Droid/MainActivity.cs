@@ -97,12 +97,12 @@ namespace ValveFentaVik.Droid
         private void displayWarning(System.Object sender, DialogClickEventArgs e)
         {
 
-            var activity2 = (MainActivity)Forms.Context as MainActivity;
+            var activity = Forms.Context as MainActivity;
             var intent = new Intent(Android.Provider.Settings.ActionManageWriteSettings);
             intent.SetData(Android.Net.Uri.Parse("package:" + Forms.Context.PackageName));
             // Request code 200 comes back to OnActivityResult, which only passes it to the base
             // class. The write-settings state is not checked again here.
-            activity2.StartActivityForResult(intent, 200);
+            activity.StartActivityForResult(intent, 200);
 
 
 
@@ -117,7 +117,7 @@ namespace ValveFentaVik.Droid
         {
          
             bool response = false;
-            var activity = (MainActivity)Forms.Context as MainActivity;
+            var activity = Forms.Context as MainActivity;
             if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
 

@@ -178,8 +178,7 @@ namespace ValveFentaVik.Droid
                 response.ErrorMessage = e.Message;
             }
 
-            var json = Helpers.ToJson(response);
-            return json;
+            return Helpers.ToJson(response);
         }
 
         [Export("gpsstatuscheck")]

@@ -150,11 +150,10 @@ namespace ValveFentaVik
 
 		/// <summary>
 		/// Replaces the root page with a new portal page and does not check the connection first.
-		/// The cast throws if the current application is not App.
 		/// </summary>
 		public void OnButtonClicked(object sender, EventArgs args)
 		{
-			((App)App.Current).MainPage = new MainPage();
+			App.Current.MainPage = new MainPage();
 		}
 
 		/// <summary>
