@@ -49,7 +49,7 @@ namespace ValveFentaVik.Droid
             Context = ctx;
             Manager = (WifiManager)ctx.GetSystemService(Context.WifiService);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
 
                 NetworkRequest.Builder requestBuilder = new NetworkRequest.Builder();
@@ -428,12 +428,12 @@ namespace ValveFentaVik.Droid
             ContentResolver contentResolver = Context.ContentResolver;
             int settingVal;
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 17) // Build.VERSION_CODES.JELLY_BEAN_MR1
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
             {
                 // Settings.Global not available until 17
                 settingVal = Android.Provider.Settings.Global.GetInt(contentResolver, WATCHDOG_ENABLE_SETTING, DEFAULT);
             }
-            else if ((int)Android.OS.Build.VERSION.SdkInt >= 15) // Build.VERSION_CODES.ICE_CREAM_SANDWICH_MR1
+            else if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwichMr1)
             {
                 settingVal = Android.Provider.Settings.Secure.GetInt(contentResolver,
                                                       WATCHDOG_ENABLE_SETTING,
@@ -447,7 +447,7 @@ namespace ValveFentaVik.Droid
             if (settingVal != DEFAULT)
                 return (settingVal == ENABLED);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 17) // Build.VERSION_CODES.JELLY_BEAN_MR1
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
             {
 
                 try

@@ -41,7 +41,7 @@ namespace Android.Runtime
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23 }
+    public enum BuildVersionCodes { IceCreamSandwichMr1 = 15, JellyBeanMr1 = 17, Kitkat = 19, Lollipop = 21, M = 23 }
 
     public static class Build
     {
