@@ -65,8 +65,8 @@ namespace ValveFentaVik.Droid
         public bool ActivityExists(Intent intent)
         {
             PackageManager packageManager = Context.PackageManager;
-            ResolveInfo resolveLinfo = packageManager.ResolveActivity(intent, PackageInfoFlags.MatchDefaultOnly);
-            return resolveLinfo != null;
+            ResolveInfo resolveInfo = packageManager.ResolveActivity(intent, PackageInfoFlags.MatchDefaultOnly);
+            return resolveInfo != null;
         }
 
         public void ShowAdvenceSetting()
@@ -504,7 +504,7 @@ namespace ValveFentaVik.Droid
 
                 string currentSsid = Wifi.Manager.ConnectionInfo.SSID;
 
-                var temp = Wifi.Manager.ScanResults
+                var networks = Wifi.Manager.ScanResults
                             .GroupBy(r => r.Ssid)
                             .Select(r => new WifiNetwork() {
 
@@ -515,7 +515,7 @@ namespace ValveFentaVik.Droid
                             })
                             .ToList();
 
-                OnReceiveCallback(temp);
+                OnReceiveCallback(networks);
 
                 Wifi.Context.UnregisterReceiver(this);
 

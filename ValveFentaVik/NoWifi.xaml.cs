@@ -9,8 +9,8 @@ namespace ValveFentaVik
 	{
 		public NoWifi()
 		{
-			string message = "Please check if your Internet connection is working, then press \"Retry\"";
-			string message2 = "Veuillez vérifier que votre connexion Internet fonctionne, puis appuyez sur « Réessayer »";
+			string englishMessage = "Please check if your Internet connection is working, then press \"Retry\"";
+			string frenchMessage = "Veuillez vérifier que votre connexion Internet fonctionne, puis appuyez sur « Réessayer »";
 
 
 			// Rows: 45 fixed for the header, 25 fixed, then stars 6:3:10. Columns 2:6:7:2 leave
@@ -105,7 +105,7 @@ namespace ValveFentaVik
 			grid.Children.Add(
 				new Label
 				{
-					Text = message,
+					Text = englishMessage,
 					HorizontalTextAlignment = TextAlignment.Center,
 					VerticalTextAlignment = TextAlignment.End,
 					Margin = new Thickness(0, 0, 0, 10)
@@ -115,7 +115,7 @@ namespace ValveFentaVik
 			grid.Children.Add(
 				new Label
 				{
-					Text = message2,
+					Text = frenchMessage,
 					HorizontalTextAlignment = TextAlignment.Center,
 					VerticalTextAlignment = TextAlignment.Start,
 				}, 1, 3, 4, 5
